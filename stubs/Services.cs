@@ -40,7 +40,7 @@ namespace DeepL.Stubs
     }
 
     /// <summary>
-    /// Signed in at start as a user who is not Pro; only a test's own User makes one Pro.
+    /// Signed in at start as a user who is not Pro; nothing here makes the user Pro.
     /// </summary>
     public class LoginFacade : ILoginFacade
     {
