@@ -33,7 +33,8 @@ namespace DeepL.Tests
     /// <summary>
     /// The popup's classes joined as app/ joins them, with the keyboard and desktop stand-ins, a
     /// UI thread that runs at once, and fakes that record what the windows, the clipboard and the
-    /// log get, sign the user in or out, and make translation or pasting fail on demand.
+    /// log get, sign the user in or out, hold translations back, and make translation or pasting fail
+    /// on demand.
     /// </summary>
     internal class App : IDisplayQuickyView, IDisplayMainWindow, IDisplayExternalSites, ITextWriter, ITranslator,
                          ILoginFacade, ILogger, ICurrentCultureInfo, IHaveMainScheduler
@@ -55,6 +56,7 @@ namespace DeepL.Tests
         public bool DetectionFails { get; set; }
         public int TranslationsToFail { get; set; }
         public bool PasteFails { get; set; }
+        public Task TranslationGate { get; set; } = Task.CompletedTask;
 
         public IEnumerable<QuickyTranslationStatistic.QuickyUsage> Usages =>
             Events.OfType<QuickyTranslationStatistic>().Select(s => s.Usage);
@@ -111,8 +113,16 @@ namespace DeepL.Tests
         public Task<LanguageDetectionResult> DetectLanguageAsync(string text) =>
             DetectionFails ? throw new InvalidOperationException() : translator.DetectLanguageAsync(text);
 
-        public Task<TextTranslationResult> TranslateAsync(string text, CultureInfo targetLanguage) =>
-            TranslationsToFail-- > 0 ? throw new InvalidOperationException() : translator.TranslateAsync(text, targetLanguage);
+        public async Task<TextTranslationResult> TranslateAsync(string text, CultureInfo targetLanguage)
+        {
+            if (TranslationsToFail-- > 0)
+            {
+                throw new InvalidOperationException();
+            }
+
+            await TranslationGate;
+            return await translator.TranslateAsync(text, targetLanguage);
+        }
 
         public void Warning(string messageTemplate, params object[] values) => Recorded.Add($"warning {messageTemplate}");
     }

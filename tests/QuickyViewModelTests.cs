@@ -113,6 +113,23 @@ namespace DeepL.Tests
         }
 
         [Fact]
+        public void LanguagePickedDuringTheFirstTranslationIsTranslatedWhenPickedAgain()
+        {
+            // The held translation's continuation then runs inside SetResult, not on xunit's threads.
+            SynchronizationContext.SetSynchronizationContext(null);
+            var firstTranslation = new TaskCompletionSource();
+            var app = new App { TranslationGate = firstTranslation.Task };
+            var popup = Open(app, "Hello world");
+
+            Pick(popup, "fr");
+            firstTranslation.SetResult();
+            Assert.Equal("[de] Hello world", popup.Translation);
+            Pick(popup, "fr");
+
+            Assert.Equal("[fr] Hello world", popup.Translation);
+        }
+
+        [Fact]
         public void LanguageListDoesNotReopenWithinTheGraceTimeAfterItClosed()
         {
             var popup = Open(new App(), "Hello world");

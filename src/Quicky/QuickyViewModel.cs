@@ -454,10 +454,12 @@ namespace DeepL.ViewModels.Quicky
             translationResult = null;
             ErrorMessage = null;
 
+            // Held so a language picked while the request runs is not recorded as translated.
+            var requestedLanguage = TargetLanguage;
             try
             {
-                translationResult = await quicky.TranslateAsync(TargetLanguage.CultureInfo);
-                lastTargetLanguage = TargetLanguage;
+                translationResult = await quicky.TranslateAsync(requestedLanguage.CultureInfo);
+                lastTargetLanguage = requestedLanguage;
 
                 RaisePropertyChanged(nameof(Translation));
             }
