@@ -465,23 +465,19 @@ namespace DeepL.ViewModels.Quicky
             }
             catch (DeepLQuickyTooLongSourceTextException)
             {
-                {
-                    ErrorMessage =
-                        string.Format(CurrentTextsViewModel.CurrentTexts.instant_viewer_translate_limit, 
-                            Models.Quicky.Constants.QuickyMaxSourceTextLengthProUser);
-                    ShowErrorMessageAsWarning = true;
-                    ShowUpgradeMessage = false;
-                }
+                ErrorMessage =
+                    string.Format(CurrentTextsViewModel.CurrentTexts.instant_viewer_translate_limit, 
+                        Models.Quicky.Constants.QuickyMaxSourceTextLengthProUser);
+                ShowErrorMessageAsWarning = true;
+                ShowUpgradeMessage = false;
             }
             catch (DeepLQuickyTooLongSourceTextForFreeUsersException)
             {
-                {
-                    ErrorMessage =
-                        string.Format(CurrentTextsViewModel.CurrentTexts.instant_viewer_translate_limit_free,
-                            Models.Quicky.Constants.QuickyMaxSourceTextLengthFreeUser);
-                    ShowErrorMessageAsWarning = true;
-                    ShowUpgradeMessage = true;
-                }
+                ErrorMessage =
+                    string.Format(CurrentTextsViewModel.CurrentTexts.instant_viewer_translate_limit_free,
+                        Models.Quicky.Constants.QuickyMaxSourceTextLengthFreeUser);
+                ShowErrorMessageAsWarning = true;
+                ShowUpgradeMessage = true;
             }
             catch (Exception)
             {
