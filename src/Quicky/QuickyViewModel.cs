@@ -324,8 +324,7 @@ namespace DeepL.ViewModels.Quicky
                         // Makes TranslateAsync return early, so a language pick during the initial
                         // load cannot start a second translation.
                         IsFirstTranslationActive = true;  
-                        var culture = await DetermineTargetLanguageAsync();
-                        TargetLanguage = culture;
+                        TargetLanguage = await DetermineTargetLanguageAsync();
                         // Stays untranslated when no target suits the detected source language.
                         if (TargetLanguage != null)
                         {
